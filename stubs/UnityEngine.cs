@@ -124,9 +124,7 @@ namespace UnityEngine
             if (was && !value)
                 Host.Disable(this);
             else if (!was && activeInHierarchy && !Host.loading)
-                foreach (GameObject g in Host.Tree(this, true))
-                    foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>())
-                        Host.Enable(b);
+                Host.Enable(Host.Tree(this, true).ToList());
         }
 
         /// <summary>Calls the named method, with value, on every MonoBehaviour that has it.</summary>
@@ -306,10 +304,7 @@ namespace UnityEngine
             loading = true;
             scenes[name]();
             loading = false;
-            foreach (GameObject g in objects.Skip(first).ToList())
-                if (g.activeInHierarchy)
-                    foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList())
-                        Enable(b);
+            Enable(objects.Skip(first).ToList());
         }
 
         internal static IEnumerable<GameObject> Tree(GameObject root, bool activeOnly)
@@ -330,9 +325,15 @@ namespace UnityEngine
                 objects.Add(g);
             }
             if (!loading)
-                foreach (GameObject g in tree.Where(g => g.activeInHierarchy))
-                    foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList())
-                        Enable(b);
+                Enable(tree);
+        }
+
+        /// <summary>Wakes and enables the behaviours of those objects that are active.</summary>
+        internal static void Enable(List<GameObject> gameObjects)
+        {
+            foreach (GameObject g in gameObjects)
+                foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList())
+                    Enable(b);
         }
 
         internal static void Enable(MonoBehaviour b)
