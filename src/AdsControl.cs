@@ -94,8 +94,12 @@ public class AdsControl : MonoBehaviour {
     }
 
     public void HideBannerAds() {
-        bannerView.Destroy();
+        if (bannerView != null)
+        {
+            bannerView.Destroy();
+        }
         interstitial.Destroy();
+        MakeNewInterstial();
     }
 
     public void ShowBannerAds()
@@ -106,6 +110,10 @@ public class AdsControl : MonoBehaviour {
     private void RequestBanner()
     {
         string adUnitId = AdmobbannerID_Android;
+        if (bannerView != null)
+        {
+            bannerView.Destroy();
+        }
         // Create a 320x50 banner at the top of the screen.
         bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Top);
 

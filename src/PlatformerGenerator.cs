@@ -121,7 +121,7 @@ public class PlatformerGenerator : MonoBehaviour {
         }
         else
         {
-            int tempNum = UnityEngine.Random.Range(0, 3);
+            int tempNum = UnityEngine.Random.Range(1, 4);
             positionNext = new Vector3(rightWorker.transform.position.x, rightWorker.transform.position.y + heightWall * tempNum, rightWorker.transform.position.z);
         }
 

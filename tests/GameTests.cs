@@ -257,6 +257,19 @@ public partial class GameTests
 
         AdsControl.Instance.HideBannerAds();
         Assert.Contains("Ads: banner banner-unit destroyed", Host.Log);
+        Host.Log.Clear();
+        for (int i = 0; i < 3; i++)
+            AdsControl.Instance.showAds();
+        Assert.Contains("Ads: interstitial interstitial-unit shown and closed", Host.Log);
+
+        // Hidden before any banner was asked for; the next scene's banner replaces the first one.
+        Start(0);
+        AdsControl.Instance.HideBannerAds();
+        Host.Step();
+        GameManager.Instance.RestartGame();
+        Host.Step(2);
+        Assert.Equal(new[] { "loaded", "shown", "destroyed", "loaded", "shown" },
+            Host.Log.Where(l => l.StartsWith("Ads: banner")).Select(l => l.Split(' ').Last()));
     }
 
     [Fact]
