@@ -28,8 +28,8 @@ public class PlatformerGenerator : MonoBehaviour {
     public GameObject leftWorker;   
     public GameObject rightWorker;
     public GameObject levelCanvas;
-    LineRenderer lineRenderer1;
-    LineRenderer lineRenderer2;
+    LineRenderer rightWorkerLine;
+    LineRenderer leftWorkerLine;
     /// <summary>
     /// 1 selects the plain platformer prefab, 2 the platformer2 prefab with a short ground strip.
     /// </summary>
@@ -63,8 +63,8 @@ public class PlatformerGenerator : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         cam = Camera.main;
-        lineRenderer1 = rightWorker.GetComponent<LineRenderer>();
-        lineRenderer2 = leftWorker.GetComponent<LineRenderer>();
+        rightWorkerLine = rightWorker.GetComponent<LineRenderer>();
+        leftWorkerLine = leftWorker.GetComponent<LineRenderer>();
     }
 
     void LeftMove()
@@ -198,11 +198,11 @@ public class PlatformerGenerator : MonoBehaviour {
     {
 
         Vector3 temp = new Vector3(rightWorker.transform.position.x, crane.transform.position.y, crane.transform.position.z);
-        lineRenderer1.SetPosition(0, rightWorker.transform.position);
-        lineRenderer1.SetPosition(1, temp);
+        rightWorkerLine.SetPosition(0, rightWorker.transform.position);
+        rightWorkerLine.SetPosition(1, temp);
         temp = new Vector3(leftWorker.transform.position.x, crane.transform.position.y, crane.transform.position.z);
-        lineRenderer2.SetPosition(0, leftWorker.transform.position);
-        lineRenderer2.SetPosition(1, temp);
+        leftWorkerLine.SetPosition(0, leftWorker.transform.position);
+        leftWorkerLine.SetPosition(1, temp);
     }
     
    
@@ -423,17 +423,17 @@ public class PlatformerGenerator : MonoBehaviour {
 
     void CreateBridge()
     {
-        int temp = 1;
+        int direction = 1;
         
         if(UnityEngine.Random.value < 0.5f)
         { 
-        temp = -1;
+        direction = -1;
         }
         isCreated = true;
         float widthGroungTemp = GameManager.Instance.groundWidth;
         // The bridge runs left or right from 15 units to the side; each raised span adds a level,
         // and the final landing row gets only the wall on the far side.
-        Vector3 temp1 = topPos + new Vector3(15 * temp, widthGroungTemp, 0);
+        Vector3 temp1 = topPos + new Vector3(15 * direction, widthGroungTemp, 0);
         GameObject go = Instantiate(bridge, temp1, Quaternion.identity);
         go.GetComponent<PlatformerCreator>().noType = 1;
         go.GetComponent<PlatformerCreator>().size = platformerSize;
@@ -444,21 +444,21 @@ public class PlatformerGenerator : MonoBehaviour {
         for(int i = 0; i < 5; i ++)
         {
             
-            float tempVariable;
+            float rise;
             if (UnityEngine.Random.value < 0.5f)
             {
-                tempVariable = 0;
+                rise = 0;
             }
             else
             {
-                tempVariable = widthGroungTemp;
+                rise = widthGroungTemp;
                 level ++;
             }
             float ran = UnityEngine.Random.Range(-5f, 5f);
             
             // Centres are spaced by half of each width plus a 5 unit gap, so adjacent spans never
             // overlap.
-            temp1 = topPos + new Vector3(((platformerSize + ran) / 2f + size / 2f + 5)* temp, tempVariable, 0);
+            temp1 = topPos + new Vector3(((platformerSize + ran) / 2f + size / 2f + 5)* direction, rise, 0);
             size = platformerSize + ran;
             GameObject go1 = Instantiate(bridge, temp1, Quaternion.identity);
             go1.GetComponent<PlatformerCreator>().noType = 1;
@@ -467,12 +467,12 @@ public class PlatformerGenerator : MonoBehaviour {
             topPos = temp1;
         }
         float ran2 = UnityEngine.Random.Range(-5f, 5f);
-        temp1 = topPos + new Vector3(((platformerSize + ran2) / 2f + size / 2f + 5)* temp, widthGroungTemp, 0);
+        temp1 = topPos + new Vector3(((platformerSize + ran2) / 2f + size / 2f + 5)* direction, widthGroungTemp, 0);
         size = platformerSize + ran2;
         GameObject go2 = Instantiate(platformer, temp1, Quaternion.identity);
         go2.GetComponent<PlatformerCreator>().noType = 1;
         go2.GetComponent<PlatformerCreator>().size = platformerSize + ran2;
-        if (temp < 0)
+        if (direction < 0)
         { 
         go2.GetComponent<PlatformerCreator>().type = PlatformerCreator.blockType.LEFT;
         }
@@ -495,8 +495,8 @@ public class PlatformerGenerator : MonoBehaviour {
         float widthGroungTemp = GameManager.Instance.groundWidth;
         Vector3 pos = topPos + new Vector3(0, widthGroungTemp, 0);
         GameObject go = Instantiate(platformManual[index], pos, Quaternion.identity);
-        Transform[] service = go.GetComponentsInChildren<Transform>();
-        foreach (Transform child in service)
+        Transform[] children = go.GetComponentsInChildren<Transform>();
+        foreach (Transform child in children)
         {
             if (child.gameObject.tag == "Ground")
             {
