@@ -89,8 +89,7 @@ public class AdsControl : MonoBehaviour {
     }
 
     public bool GetRewardAvailable() {
-        var rewardIsAvailable = false;
-        return rewardIsAvailable;
+        return false;
     }
 
     public void HideBannerAds() {
