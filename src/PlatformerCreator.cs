@@ -258,7 +258,7 @@ public class PlatformerCreator : MonoBehaviour {
 
         }
     }
-    void CreateTRap()
+    void CreateTrap()
     {
         float ran = Random.value;
         if ( ran < GameManager.Instance.difficulty)
